@@ -949,9 +949,8 @@ namespace HalloweenHeim
             var execAssembly = Assembly.GetExecutingAssembly();
 
             var resourceName = execAssembly.GetManifestResourceNames().Single(x => x.EndsWith(filename));
-            // The using declaration disposes the stream when the method returns, right after
-            // LoadFromStream finishes.
-            using var stream = execAssembly.GetManifestResourceStream(resourceName);
+            // The stream stays open: the bundle reads its assets from it after this method returns.
+            var stream = execAssembly.GetManifestResourceStream(resourceName);
             return AssetBundle.LoadFromStream(stream);
         } //End GetAssetBundleFromResources
 

@@ -84,21 +84,30 @@ namespace UnityEngine
     /// <summary>
     /// Reads a bundle in plain text: one asset a line, its name, then the full names of its
     /// component types; a Renderer written as Type=ShaderName gets one material on a bundle shader
-    /// of that name.
+    /// of that name. As in the engine, each asset is read from the stream when it is first loaded,
+    /// so the stream must stay open for the bundle's lifetime.
     /// </summary>
     public class AssetBundle : Object
     {
         private readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+        private Stream _stream;
 
-        public static AssetBundle LoadFromStream(Stream stream)
+        public static AssetBundle LoadFromStream(Stream stream) => new AssetBundle { _stream = stream };
+
+        public T LoadAsset<T>(string name) where T : Object
         {
-            var bundle = new AssetBundle();
-            using var reader = new StreamReader(stream);
+            if (_assets.TryGetValue(name, out var asset))
+            {
+                return asset as T;
+            }
+
+            _stream.Position = 0;
+            var reader = new StreamReader(_stream);
             string line;
             while ((line = reader.ReadLine()) != null)
             {
                 var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
+                if (words.Length == 0 || words[0] != name)
                 {
                     continue;
                 }
@@ -113,12 +122,10 @@ namespace UnityEngine
                         ((Renderer)component).sharedMaterials = new[] { new Material(new Shader(parts[1])) };
                     }
                 }
-                bundle._assets[gameObject.name] = gameObject;
+                _assets[name] = gameObject;
+                return gameObject as T;
             }
-            return bundle;
+            return null;
         }
-
-        public T LoadAsset<T>(string name) where T : Object =>
-            _assets.TryGetValue(name, out var asset) ? asset as T : null;
     }
 }

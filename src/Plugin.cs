@@ -310,7 +310,7 @@ namespace HalloweenHeim
             // Every entry below allows 2 to 5 spawns per zone (m_min 2, m_max 5) at scales from
             // 0.6 to 1.5. Each is a single object (group size 1 to 1), sunk 0.2 below the ground,
             // on slopes up to 30, at altitudes 0 to 1000, and in water no deeper than 2.
-            var test = new ZoneSystem.ZoneVegetation()
+            var deadTree1 = new ZoneSystem.ZoneVegetation()
             {
                 m_name                  = "deadtrees",
                 m_prefab                = _deadTree1,
@@ -349,7 +349,7 @@ namespace HalloweenHeim
 
             // m_inForest is false here, so the 0 to 1 forest range does not limit where this entry
             // spawns.
-            var deadtrees = new ZoneSystem.ZoneVegetation()
+            var deadTree2 = new ZoneSystem.ZoneVegetation()
             {
                 m_name                  = "deadtrees",
                 m_prefab                = _deadTree2,
@@ -388,7 +388,7 @@ namespace HalloweenHeim
 
             // The forest range of 1 to 3 here does not overlap the 0 to 1.15 range of the forest
             // entries, except for the small band from 1 to 1.15.
-            var deadtrees2 = new ZoneSystem.ZoneVegetation()
+            var deadTree3 = new ZoneSystem.ZoneVegetation()
             {
                 m_name = "deadtrees",
                 m_prefab = _deadTree3,
@@ -425,7 +425,7 @@ namespace HalloweenHeim
                 m_forestTresholdMax = 3f
             };
 
-            var deadtrees3 = new ZoneSystem.ZoneVegetation()
+            var deadTree4 = new ZoneSystem.ZoneVegetation()
             {
                 m_name = "deadtrees",
                 m_prefab = _deadTree4,
@@ -462,7 +462,7 @@ namespace HalloweenHeim
                 m_forestTresholdMax = 1f
             };
 
-            var deadtrees4 = new ZoneSystem.ZoneVegetation()
+            var deadTree5 = new ZoneSystem.ZoneVegetation()
             {
                 m_name = "deadtrees",
                 m_prefab = _deadTree5,
@@ -499,7 +499,7 @@ namespace HalloweenHeim
                 m_forestTresholdMax = 1.15f
             };
 
-            var deadtrees5 = new ZoneSystem.ZoneVegetation()
+            var deadTree6 = new ZoneSystem.ZoneVegetation()
             {
                 m_name                  = "deadtrees",
                 m_prefab                = _deadTree6,
@@ -536,7 +536,7 @@ namespace HalloweenHeim
                 m_forestTresholdMax     = 1.15f
             };
 
-            var deadtrees6 = new ZoneSystem.ZoneVegetation()
+            var deadTree7 = new ZoneSystem.ZoneVegetation()
             {
                 m_name                  = "deadtrees",
                 m_prefab                = _deadTree7,
@@ -573,7 +573,7 @@ namespace HalloweenHeim
                 m_forestTresholdMax     = 1f
             };
 
-            // This pumpkin entry uses the 1 to 3 forest band, the same one used by deadtrees2.
+            // This pumpkin entry uses the 1 to 3 forest band, the same one used by deadTree3.
             var deadTreePumpkin1 = new ZoneSystem.ZoneVegetation()
             {
                 m_name                  = "deadtrees",
@@ -912,13 +912,13 @@ namespace HalloweenHeim
             };
 
             // The order here is the order in which the entries are added to m_vegetation below.
-            _vegetationList.Add(test);
-            _vegetationList.Add(deadtrees);
-            _vegetationList.Add(deadtrees2);
-            _vegetationList.Add(deadtrees3);
-            _vegetationList.Add(deadtrees4);
-            _vegetationList.Add(deadtrees5);
-            _vegetationList.Add(deadtrees6);
+            _vegetationList.Add(deadTree1);
+            _vegetationList.Add(deadTree2);
+            _vegetationList.Add(deadTree3);
+            _vegetationList.Add(deadTree4);
+            _vegetationList.Add(deadTree5);
+            _vegetationList.Add(deadTree6);
+            _vegetationList.Add(deadTree7);
             _vegetationList.Add(deadTreePumpkin1);
             _vegetationList.Add(deadTreePumpkin2);
             _vegetationList.Add(deadTreePumpkin3);
@@ -931,9 +931,9 @@ namespace HalloweenHeim
 
             // The zone system's list was cleared of these entries at the start of this method, so
             // each entry is present exactly once after this loop.
-            foreach (var zoneSystem1 in _vegetationList)
+            foreach (var zoneVegetation in _vegetationList)
             {
-                zoneSystem.m_vegetation.Add(zoneSystem1);
+                zoneSystem.m_vegetation.Add(zoneVegetation);
             }
 
         } //End SetupVegetation

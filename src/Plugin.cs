@@ -269,8 +269,8 @@ namespace HalloweenHeim
             var woodBreak = _halloweenBundle.LoadAsset<GameObject>("bhh_sfx_wood_break");
             Utils.Helper.AddClonedObject(zNetScene, woodBreak, true);
 
-            var beachSmallDestroy = _halloweenBundle.LoadAsset<GameObject>("bhh_vfx_beech_small1_destroy");
-            Utils.Helper.AddClonedObject(zNetScene, beachSmallDestroy, true);
+            var beechSmallDestroy = _halloweenBundle.LoadAsset<GameObject>("bhh_vfx_beech_small1_destroy");
+            Utils.Helper.AddClonedObject(zNetScene, beechSmallDestroy, true);
 
             var firlogDestroy = _halloweenBundle.LoadAsset<GameObject>("bhh_vfx_firlogdestroyed");
             Utils.Helper.AddClonedObject(zNetScene, firlogDestroy, true);

@@ -152,10 +152,9 @@ namespace HalloweenHeim
             Utils.ShaderReplacer.Replace(_deadBush3);
 
             // Harmony
-            var assembly = Assembly.GetExecutingAssembly();
             // Patching comes last, so neither postfix nor prefix can run before every prefab field
             // has been assigned.
-            _harmony.PatchAll(assembly);
+            _harmony.PatchAll(Assembly.GetExecutingAssembly());
 
         } //End awake
 
